@@ -40,6 +40,7 @@ namespace 基站配置工具
                 }
                 catch
                 {
+                    client?.Close();
                     ConnectFlag = false;
                     Thread.Sleep(3000);
                     continue;

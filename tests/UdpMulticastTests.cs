@@ -20,6 +20,11 @@ public class UdpMulticastTests
         return WaitConnected(ms);
     }
 
+    static void Route(string verb)
+    {
+        Process.Start("ip", "route " + verb + " 224.0.0.0/4 dev lo").WaitForExit();
+    }
+
     [Fact]
     public void JoinRetriesWhilePortIsBusy()
     {
@@ -28,6 +33,17 @@ public class UdpMulticastTests
         {
             early = Init(1000);
         }
+        Assert.False(early);
+        Assert.True(WaitConnected(8000));
+        Assert.True(UdpMulticast.Close());
+    }
+
+    [Fact]
+    public void JoinRecoversAfterFailedGroupJoin()
+    {
+        Route("del");
+        bool early = Init(1000);
+        Route("add");
         Assert.False(early);
         Assert.True(WaitConnected(8000));
         Assert.True(UdpMulticast.Close());
